@@ -34,12 +34,20 @@ namespace Tests
         }
 
         // A drill facing north at (10, 0, 10): its stock area is at (7, 0, 10), its compressor at (9, 0, 12), its sonar at (11, 0, 9).
-        public static Thing SpawnDrill(float generatorWatts = 5000)
+        public static Thing SpawnDrill(float generatorWatts = 5000, float storedEnergy = 0)
         {
             Thing drill = Spawn("DeepdrillerMachine", new IntVec3(10, 0, 10));
-            PowerNet powerNet = new PowerNet(0);
+            PowerNet powerNet = new PowerNet(storedEnergy);
             powerNet.Connect(new CompPowerTrader { powerOutput = generatorWatts });
             powerNet.Connect(PowerComp(drill));
+            return drill;
+        }
+
+        public static Thing StartGameWithDrill(params string[] research)
+        {
+            StartGame();
+            Thing drill = SpawnDrill();
+            Research(research);
             return drill;
         }
 

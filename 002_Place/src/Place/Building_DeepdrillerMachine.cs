@@ -482,6 +482,7 @@ namespace Deepdriller
             {
                 // Phase 1: the extraction is stopped.  Note that this case is only targeted when the extraction isn't buggy, when it is buggy (because of some unprocessed exception due to unhandled power failure), then the extraction can never stop (except when the bills for the drill head are processd), hence the generic behavior each other time this method is called.
                 case ExtractionPhase.stopped:
+                    rockExtractionPowerConsumption = 0;
                     RequestStopSupplyingBasicDrillHead("RockExtraction");
                     break;
 
