@@ -283,7 +283,7 @@ namespace Verse
         }
     }
 
-    public static class ParseHelper
+    static class ParseHelper
     {
         public static object FromString(string text, Type type)
         {
