@@ -35,8 +35,8 @@ namespace Tests
         public void DrillMayNotBePlacedNearAPlannedOrFramedDrill()
         {
             StartGame();
-            GenSpawn.Spawn(ThingMaker.MakeThing(drillDef.blueprintDef), new IntVec3(10, 0, 10));
-            GenSpawn.Spawn(ThingMaker.MakeThing(drillDef.frameDef), new IntVec3(40, 0, 10));
+            Host.Spawn("DeepdrillerMachine_Blueprint", new IntVec3(10, 0, 10));
+            Host.Spawn("DeepdrillerMachine_Frame", new IntVec3(40, 0, 10));
 
             Assert.False(CanPlace(17, 17, IntRot.north).Accepted);
             Assert.False(CanPlace(47, 17, IntRot.north).Accepted);
