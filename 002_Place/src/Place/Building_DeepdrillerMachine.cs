@@ -321,7 +321,7 @@ namespace Deepdriller
             }
 
             // Destroys the mining equipment.
-            base.Destroy();
+            base.Destroy(mode);
         }
 
         // The building's state is updated each method call.  I would have preferred to increment the progress smoothly, but because the user can edit the game speed, it would face the issue that a 0.5 progress step would have used a lot of power and not gave anything, while a 10 progress step for a faster game speed would have given a lot of ore because using a power that was too small.
