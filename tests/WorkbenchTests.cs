@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Verse;
 using Xunit;
@@ -21,6 +22,15 @@ namespace Tests
             Host.Research("CommonBioBatteryCellsAnyVegetable", "CommonIntegratedCircuits", "CommonMineralSonarTechnology");
             Host.Run(2);
             Assert.Equal(new[] { "MakeEnergyPack", "MakeBioBatteryCellsFromAnyVegetable", "MakeIntegratedCircuitsBoard", "MakeMineralSonarModule" }, workbench.def.recipes.Select(recipe => recipe.defName));
+
+            // A second workbench, or the same one after a save is loaded, shares the def and adds no recipe twice.
+            Host.Spawn("ElectronicWorkbench", new IntVec3(22, 0, 20));
+            string file = Path.GetTempFileName();
+            Game.Save(file);
+            Game.Load(file);
+            File.Delete(file);
+            Host.Run(2);
+            Assert.Equal(4, workbench.def.recipes.Count);
         }
     }
 }

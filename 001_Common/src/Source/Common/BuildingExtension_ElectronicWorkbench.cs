@@ -18,14 +18,14 @@ namespace Common
 			if(!commonBioBatteryCellsAnyVegetableIsResearched && Find.ResearchManager.IsFinished(ResearchProjectDef.Named("CommonBioBatteryCellsAnyVegetable")))
 			{
 				var newRecipe = ThingDef.Named("CommonTechtreeRecipesContainer").recipes.Find(myRecipe => myRecipe.defName == "MakeBioBatteryCellsFromAnyVegetable");
-				def.recipes.Add(newRecipe);
+				if (!def.recipes.Contains(newRecipe)) def.recipes.Add(newRecipe);
 				commonBioBatteryCellsAnyVegetableIsResearched = true;
 			}
 
 		    if (!commonEnergyPackIsResearched && Find.ResearchManager.IsFinished(ResearchProjectDef.Named("CommonEnergyPack")))
 		    {
 		        var newRecipe = ThingDef.Named("CommonTechtreeRecipesContainer").recipes.Find(myRecipe => myRecipe.defName == "MakeEnergyPack");
-		        def.recipes.Add(newRecipe);
+		        if (!def.recipes.Contains(newRecipe)) def.recipes.Add(newRecipe);
 		        commonEnergyPackIsResearched = true;
 		    }
 
@@ -33,7 +33,7 @@ namespace Common
 		    if (!commonIntegratedCircuitsIsResearched && Find.ResearchManager.IsFinished(ResearchProjectDef.Named("CommonIntegratedCircuits")))
 		    {
 		        var newRecipe = ThingDef.Named("CommonTechtreeRecipesContainer").recipes.Find(myRecipe => myRecipe.defName == "MakeIntegratedCircuitsBoard");
-		        def.recipes.Add(newRecipe);
+		        if (!def.recipes.Contains(newRecipe)) def.recipes.Add(newRecipe);
 		        commonIntegratedCircuitsIsResearched = true;
 		    }
 
@@ -41,7 +41,7 @@ namespace Common
 		    if (!commonMineralSonarTechnologyIsResearched && Find.ResearchManager.IsFinished(ResearchProjectDef.Named("CommonMineralSonarTechnology")))
 		    {
 		        var newRecipe = ThingDef.Named("CommonTechtreeRecipesContainer").recipes.Find(myRecipe => myRecipe.defName == "MakeMineralSonarModule");
-		        def.recipes.Add(newRecipe);
+		        if (!def.recipes.Contains(newRecipe)) def.recipes.Add(newRecipe);
 		        commonMineralSonarTechnologyIsResearched = true;
 		    }
 		}
