@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using RimWorld;
 using Verse;
@@ -247,10 +246,7 @@ namespace Tests
             Thing drill = Host.StartGameWithDrill();
             Host.StartExtraction(drill, Rock);
             Host.Run(500);
-            string file = Path.GetTempFileName();
-            Game.Save(file);
-            Game.Load(file);
-            File.Delete(file);
+            Host.SaveAndLoad();
 
             Thing loaded = Assert.Single(Find.ListerThings.ThingsOfDef(ThingDef.Named("DeepdrillerMachine")));
             Assert.NotSame(drill, loaded);

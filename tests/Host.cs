@@ -106,6 +106,15 @@ namespace Tests
             Run(4);
         }
 
+        // Saves the game to a file and loads it back, as the player does.
+        public static void SaveAndLoad()
+        {
+            string file = Path.GetTempFileName();
+            Game.Save(file);
+            Game.Load(file);
+            File.Delete(file);
+        }
+
         public static Bill_Production Bill(Thing drill, string recipe)
         {
             return ((Building_WorkTable)drill).billStack.Single(bill => bill.recipe.defName == recipe);

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Verse;
 using Xunit;
@@ -25,10 +24,7 @@ namespace Tests
 
             // A second workbench, or the same one after a save is loaded, shares the def and adds no recipe twice.
             Host.Spawn("ElectronicWorkbench", new IntVec3(22, 0, 20));
-            string file = Path.GetTempFileName();
-            Game.Save(file);
-            Game.Load(file);
-            File.Delete(file);
+            Host.SaveAndLoad();
             Host.Run(2);
             Assert.Equal(4, workbench.def.recipes.Count);
         }
