@@ -957,7 +957,7 @@ namespace Deepdriller
             }
 
             // The player can choose to place conveyor belts or to use the integrated ones (off by default).
-            int randomQuantityToSpawn = (new System.Random()).Next((int)((float)quantityToSpawn / 2), quantityToSpawn);
+            int randomQuantityToSpawn = (new System.Random()).Next(quantityToSpawn / 2, quantityToSpawn);
             if (deliverOnConveyorBeltIsEnabled)
             {
                 bool spawnIsPossibleOnConveyorLoader = TryToSpawnOreOnConveyorBelt(spawnPositionRockLoader, oreName, randomQuantityToSpawn);
